@@ -15,7 +15,10 @@ namespace JALNERO.Open.SDKService.core
     public static partial class JackyunOpenHttpUtils
     {
         
-        private const string GATEWAY = "https://open.jackyun.com/open/openapi/do";
+        /// <summary>
+        /// 开放平台网关地址，调用方可以指向其他地址
+        /// </summary>
+        public static string GATEWAY = "https://open.jackyun.com/open/openapi/do";
 
         public static string Post(string appkey,string appsecret,string method,String version, string token,
         BaseRequestBizData bizData)
@@ -120,6 +123,40 @@ namespace JALNERO.Open.SDKService.core
                 WriteBytes(request, postData, en);
             }
             return ResponseString(request, en);
+        }
+
+        private static HttpWebRequest CreateHttpWebRequest(string url, string method,
+                                                           string accept, string contentType,
+                                                           string host, int timeout,
+                                                           NameValueCollection headers,
+                                                           Encoding en, SecurityProtocolType? spType)
+        {
+            if (spType.HasValue)
+            {
+                lock (__LOCK__)
+                {
+                    ServicePointManager.SecurityProtocol = spType.Value;
+                }
+            }
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            request.Timeout = timeout;
+            request.ContentType = string.IsNullOrEmpty(contentType)
+                ? "application/x-www-form-urlencoded;charset=" + en.WebName
+                : contentType;
+            if (!string.IsNullOrEmpty(accept))
+            {
+                request.Accept = accept;
+            }
+            if (!string.IsNullOrEmpty(host))
+            {
+                request.Host = host;
+            }
+            if (headers != null)
+            {
+                request.Headers.Add(headers);
+            }
+            return request;
         }
 
         private static void WriteBytes(HttpWebRequest request, string postData, Encoding en)
