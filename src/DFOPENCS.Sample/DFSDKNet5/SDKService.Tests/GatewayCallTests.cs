@@ -56,6 +56,9 @@ namespace JALNERO.Open.SDKService.Tests
 
             Assert.True(new JackyunOpenClientService().call("demo-key", "demo-secret", "demo.order.get", "v1.0", "t1", "{\"orderNo\":\"B002\"}", ref debuglog, ref rspstr));
             Assert.Equal("B002", (string)JObject.Parse(rspstr)["resultData"]["bizcontent"]["orderNo"]);
+            // 表单值中的 & = + % 要经过URL编码
+            Assert.True(new JackyunOpenClientService().call("demo-key", "demo-secret", "demo.order.get", "v1.0", "t&1", "{\"note\":\"a+b&c=d 100%\"}", ref debuglog, ref rspstr));
+            Assert.Equal("a+b&c=d 100%", (string)JObject.Parse(rspstr)["resultData"]["bizcontent"]["note"]);
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace JALNERO.Open.SDKService.core
             StringBuilder parambuil = new StringBuilder();
             foreach (KeyValuePair<String, String> kvp in paramsMap)
             {
-                parambuil.Append("&").Append(kvp.Key).Append("=").Append(kvp.Value);
+                parambuil.Append("&").Append(kvp.Key).Append("=").Append(WebUtility.UrlEncode(kvp.Value));
             }
             String postEntity = parambuil.ToString().Substring(1);
 
