@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.IO;
 using System.Net.Security;
 using JALNERO.Open.SDKData.Data.core;
-using JALNERO.Open.SDKService.core;
 
 namespace JALNERO.Open.SDKService.core
 {
@@ -84,8 +83,7 @@ namespace JALNERO.Open.SDKService.core
 
         public static string postData(string url, string postData, Encoding encoding, int timeOut)
         {
-            string method = "POST";
-            return Request(url, postData, method, null, null, null, timeOut, null, encoding, null);
+            return Request(url, postData, "POST", null, null, null, timeOut, null, encoding, null);
         }
 
         public static string Request(string url, string postData, string method,
